@@ -7,6 +7,9 @@ namespace StarDefender {
 	/// damage, and any other value gives white with damage 1.
 	/// </summary>
 	class AttackerBullet {
+		public class Type {
+			public const int ScoutBullet = 0, SmallDestroyerBullet = 1, DestroyerBullet = 2, CruiserBullet = 3, BattleShipBullet = 4;
+		}
 		public int type;
 		public double px;
 		public double py;

@@ -406,8 +406,8 @@ namespace StarDefender
             instance = this;
 
             strAppDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-            strDataDir = strAppDir + "\\data\\";
-            strSaveDir = strAppDir + "\\save\\";
+            strDataDir = strAppDir + Path.DirectorySeparatorChar + "data" + Path.DirectorySeparatorChar;
+            strSaveDir = strAppDir + Path.DirectorySeparatorChar + "save" + Path.DirectorySeparatorChar;
             gameState = GameState.MainMenu;
 
             expirationManager = new ExpirationManager(demoVersion);
@@ -1450,8 +1450,9 @@ namespace StarDefender
             // so removed or dying buildings drop out of the network.
             connectionList.Clear();
             for (int i = 0; i < gameObjects.Count; i++)
-            {
                 gameObjects[i].connected = false;
+            for (int i = 0; i < gameObjects.Count; i++)
+            {
                 if (gameObjects[i].type == GameObject.Type.SolarStation)
                 {
                     gameObjects[i].connected = true;

@@ -41,9 +41,9 @@ namespace StarDefender {
 		public int CheckExpirationTime() {
 			try {
 				RegistryKey regKey = Registry.LocalMachine.OpenSubKey(reg_key);
-				// Reads "MinutesLeft" while the tick writes "minutesLeft"; registry value names
-				// are case-insensitive, so both refer to the same value.
-				minutesLeft = (int) regKey.GetValue("MinutesLeft");
+				// Read under the name the tick writes: Mono's registry tells value names apart by
+				// case.
+				minutesLeft = (int) regKey.GetValue("minutesLeft");
 				regKey.Close();
 			}
 			catch (Exception) {
