@@ -1366,7 +1366,8 @@ namespace StarDefender
  
         protected override void OnMouseMove(MouseEventArgs e)
         {
-            if (gameState == GameState.Game)
+            // Unlike the phone's stylus, a mouse moves without a press: only a drag pans.
+            if (gameState == GameState.Game && e.Button != MouseButtons.None)
             {
                 // && binds tighter than ||. Panning therefore works above the minimap in portrait
                 // and to the right of it in landscape.

@@ -63,7 +63,6 @@ namespace StarDefender
         {
             int scale = DefenderForm.GetInstance().GetScaleFactor();
             Graphics g = e.Graphics;
-            g.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, this.Width, this.Height));
             g.DrawImage(bitmap, new Rectangle(this.Width - (bitmap.Width * scale), this.Height - (bitmap.Height * scale), bitmap.Width * scale, bitmap.Height * scale), new Rectangle(0, 0, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel);
             StringFormat format = new StringFormat();
             format.Alignment = StringAlignment.Center;

@@ -49,6 +49,8 @@ namespace StarDefender.Tests
             Game.Call(form, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 100, 100, 0));
             Game.Call(form, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 1, 90, 80, 0));
             Assert.Equal(new Point(320, 340), new Point(Map.GetInstance().GetVPX(), Map.GetInstance().GetVPY()));
+            Game.Call(form, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 10, 10, 0));
+            Assert.Equal(new Point(320, 340), new Point(Map.GetInstance().GetVPX(), Map.GetInstance().GetVPY()));
 
             int mmW = Map.GetInstance().GetMinimapW(), mmH = Map.GetInstance().GetMinimapH();
             Game.Call(form, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 5 + mmW / 2, form.Height - 5 - mmH / 2, 0));
