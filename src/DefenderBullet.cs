@@ -77,7 +77,6 @@ namespace StarDefender {
 		}
 
 		public void Draw(Graphics g) {
-			if (!started) return;
 			g.FillEllipse(brush, new Rectangle((int)px - drawing_off_x - size / 2, (int)py - drawing_off_y - size / 2, size, size));
 		}
 	}

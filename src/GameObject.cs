@@ -45,6 +45,7 @@ namespace StarDefender {
 			public int width;
 			public int height;
 			public int state = State.Normal;
+			// The building a repair drone mends, or for an extractor's drone 0 once it has its asteroid; -1 for none.
 			public int target = -1;
 			public Point dest;
 
