@@ -89,6 +89,11 @@ namespace StarDefender
         private int mouseXDown;
         private int mouseYDown;
 
+        // The game is laid out in the client area. On the phone the soft-key menu lay outside the
+        // form, but Mono counts its menu bar and borders in the form's size.
+        private new int Width { get { return ClientSize.Width; } }
+        private new int Height { get { return ClientSize.Height; } }
+
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.MainMenu mainMenu1;
         private System.Windows.Forms.MenuItem menuItem2;

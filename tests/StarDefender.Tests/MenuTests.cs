@@ -38,7 +38,8 @@ namespace StarDefender.Tests
             Assert.Equal("Game", Game.Get<object>(form, "gameState").ToString());
             Assert.True(Map.GetInstance().GetAsteroidList().Count >= 36);
             Assert.Equal(2000L, Game.Get<long>(form, "minerals"));
-            Assert.NotNull(Game.Get<ButtonControl>(form, "repairBtn"));
+            foreach (var b in new[] { "solarStationBtn", "energyRelayBtn", "extractorBtn", "repairBtn" }.Select(n => Game.Get<ButtonControl>(form, n)))
+                Assert.True(form.ClientRectangle.Contains(new Rectangle(b.GetPos(), b.GetSize())));
         }
 
         [Fact]
@@ -53,9 +54,9 @@ namespace StarDefender.Tests
             Assert.Equal(new Point(320, 340), new Point(Map.GetInstance().GetVPX(), Map.GetInstance().GetVPY()));
 
             int mmW = Map.GetInstance().GetMinimapW(), mmH = Map.GetInstance().GetMinimapH();
-            Game.Call(form, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 5 + mmW / 2, form.Height - 5 - mmH / 2, 0));
-            Assert.InRange(Map.GetInstance().GetVPX(), Map.GetInstance().GetWidth() / 2 - form.Width, Map.GetInstance().GetWidth() / 2);
-            Assert.InRange(Map.GetInstance().GetVPY(), Map.GetInstance().GetHeight() / 2 - form.Height, Map.GetInstance().GetHeight() / 2);
+            Game.Call(form, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 5 + mmW / 2, form.ClientSize.Height - 5 - mmH / 2, 0));
+            Assert.InRange(Map.GetInstance().GetVPX(), Map.GetInstance().GetWidth() / 2 - form.ClientSize.Width, Map.GetInstance().GetWidth() / 2);
+            Assert.InRange(Map.GetInstance().GetVPY(), Map.GetInstance().GetHeight() / 2 - form.ClientSize.Height, Map.GetInstance().GetHeight() / 2);
         }
 
         [Fact]
