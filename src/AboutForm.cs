@@ -42,6 +42,11 @@ namespace StarDefender {
             if (disposing && (components != null)) {
                 components.Dispose();
             }
+            if (disposing) {
+                bfont.Dispose();
+                nfont.Dispose();
+                backBitmap.Dispose();
+            }
             base.Dispose(disposing);
         }
 
@@ -201,7 +206,7 @@ namespace StarDefender {
             } else {
                 g = e.Graphics;
             }
-            g.FillRectangle(new SolidBrush(Color.Black),new Rectangle(0,0,this.Width,this.Height));
+            g.FillRectangle(Brushes.Black,new Rectangle(0,0,this.Width,this.Height));
             int horizontal = 0;
             // Landscape layout drops the extra blank line under the title and always shows "See
             // more at:", even in the demo.
@@ -209,25 +214,25 @@ namespace StarDefender {
             StringFormat format = new StringFormat();
             format.Alignment = StringAlignment.Center;
             SizeF size = g.MeasureString(mTitle, bfont);
-            g.DrawString(mTitle, bfont, new SolidBrush(Color.Yellow), new Rectangle(0, 20, this.Width, (int)size.Height*2), format);
+            g.DrawString(mTitle, bfont, Brushes.Yellow, new Rectangle(0, 20, this.Width, (int)size.Height*2), format);
             int top = 20 + (int)size.Height;
             if (horizontal == 0) top += (int)size.Height;
             if (DefenderForm.GetInstance().GetExpirationManager().IsDemoVersion()) {
-                g.DrawString("(Demo version)", nfont, new SolidBrush(Color.LightGray), new Rectangle(0, top, this.Width, 40),format);
+                g.DrawString("(Demo version)", nfont, Brushes.LightGray, new Rectangle(0, top, this.Width, 40),format);
             }
             // Fixed 35-pixel step leaves room for the demo line whether or not it is drawn.
             top += 35;
             if (horizontal == 0) {
                 size = g.MeasureString("See more at:", nfont);
                 if (DefenderForm.GetInstance().GetExpirationManager().IsDemoVersion()) {
-                    g.DrawString("Buy full version at:", nfont, new SolidBrush(Color.LightGray), new Rectangle(0, top, this.Width, 50), format);
+                    g.DrawString("Buy full version at:", nfont, Brushes.LightGray, new Rectangle(0, top, this.Width, 50), format);
                 } else {
-                    g.DrawString("See more at:", nfont, new SolidBrush(Color.LightGray), new Rectangle(0, top, this.Width, 50), format);
+                    g.DrawString("See more at:", nfont, Brushes.LightGray, new Rectangle(0, top, this.Width, 50), format);
                 }
                 top += 15;
             } else {
                 size = g.MeasureString("See more at:", nfont);
-                g.DrawString("See more at:", nfont, new SolidBrush(Color.LightGray), new Rectangle(0, top, this.Width, 50), format);
+                g.DrawString("See more at:", nfont, Brushes.LightGray, new Rectangle(0, top, this.Width, 50), format);
             }
             top += (int)size.Height;
             // The button is moved on every paint, so its place always follows the text height
@@ -236,7 +241,7 @@ namespace StarDefender {
             top = sellavexUrlBtn.Top + sellavexUrlBtn.Height + 10;
             if (DefenderForm.GetInstance().GetExpirationManager().IsDemoVersion()) {
                 DefenderForm f = DefenderForm.GetInstance();
-                SolidBrush redBrush = new SolidBrush(Color.Red);
+                Brush redBrush = Brushes.Red;
                 Rectangle rect = new Rectangle(0, top, this.Width, 80);
                 if (g != null && nfont != null && redBrush != null && f != null) {
                     // A negative number of minutes left means the demo has expired.
@@ -247,6 +252,8 @@ namespace StarDefender {
                     }
                 }
             }
+            format.Dispose();
+            if (g != e.Graphics) g.Dispose();
             e.Graphics.DrawImage(backBitmap, 0, 0); 
         }
 

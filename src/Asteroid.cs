@@ -21,6 +21,8 @@ namespace StarDefender {
         private Color TranspColor;
         private Font smallFont;
         private SolidBrush fontBrush;
+        // One generator for all asteroids: ones loaded in the same instant still get their own counts.
+        private static Random r = new Random();
 
         public int GetPX() { return px; }
         public int GetPY() { return py; }
@@ -47,9 +49,6 @@ namespace StarDefender {
             // background.
             TranspColor = m_bitmap.GetPixel(0, 0);
             attr.SetColorKey(TranspColor, TranspColor);
-            // A new Random is created on every call; calls close together in time can get the same
-            // seed and so the same mineral count.
-            Random r = new Random();
             // Drawn at a quarter of the image size times the scale factor, e.g. a 64-pixel image
             // at scale 2 becomes 32 pixels.
             width = DefenderForm.GetInstance().GetScaleFactor() * m_bitmap.Width/4;

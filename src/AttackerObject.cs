@@ -73,7 +73,7 @@ namespace StarDefender {
 			// about 10 frames whatever its dying_time.
 			dying_size = width / 2;
 			for (int i = 0; i < count; i++) {
-				exploding_points[i] = new Point((int)(px + r.Next(width)), (int)(py + r.Next(height)));
+				exploding_points[i] = new Point((int)(px - width / 2 + r.Next(width)), (int)(py - height / 2 + r.Next(height)));
 				exploding_speeds[i] = new Point(r.Next(6 * scaleFactor) - 3 * scaleFactor, r.Next(6 * scaleFactor) - 3 * scaleFactor);
 			}
 		}
@@ -151,8 +151,16 @@ namespace StarDefender {
 				object_pen = new Pen(Color.Red, 3f);
 			}
 			else if (type == Type.BattleShip) {
-				// BattleShip keeps the previous points, drawing_points, speed and shoot_range; the
-				// loop below then scales those points by scaleFactor a second time.
+				points = new Point[6];
+				drawing_points = new Point[6];
+				points[0] = new Point(8, 0);
+				points[1] = new Point(16, 10);
+				points[2] = new Point(16, 30);
+				points[3] = new Point(8, 24);
+				points[4] = new Point(0, 30);
+				points[5] = new Point(0, 10);
+				speed = 1 * scaleFactor;
+				shoot_range = 330 * scaleFactor;
 				shot_speed = 20;
 				hit_points = 160;
 				dying_time = 260;
@@ -160,8 +168,8 @@ namespace StarDefender {
 			}
 			width = 0;
 			height = 0;
-			// Points are scaled in place, so every call multiplies an existing shape again; width
-			// and height become the scaled bounding box.
+			// Each type's new points are scaled in place; width and height become the scaled
+			// bounding box.
 			for (int i = 0; i < drawing_points.Length; i++) {
 				points[i].X *= scaleFactor;
 				points[i].Y *= scaleFactor;
@@ -234,7 +242,7 @@ namespace StarDefender {
 				desc_angle = DefenderForm.GetInstance().CalcAngle(new Point((int)px, (int)py), new Point((int)dest_x, (int)dest_y));
 				// Turns in steps of 8 degrees per unit of base speed (a scout turns 40 per frame)
 				// until within that step, then snaps to the exact heading.
-				if (System.Math.Abs(desc_angle - angle) > speed * 8) {
+				if (System.Math.Abs(desc_angle - angle) > speed / scaleFactor * 8) {
 					if (desc_angle > angle)
 						angle += (int)speed / scaleFactor * 8;
 					else

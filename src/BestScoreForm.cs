@@ -25,6 +25,12 @@ namespace StarDefender
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                bitmap.Dispose();
+                bigFont.Dispose();
+                mediumFont.Dispose();
+            }
             base.Dispose(disposing);
         }
 
@@ -82,8 +88,7 @@ namespace StarDefender
         }
 
         /// <summary>
-        /// Fonts and bitmap are released only by the finalizer, because Dispose here releases
-        /// nothing but the designer components.
+        /// Releases the fonts and bitmap when the form is finalized without being disposed.
         /// </summary>
         ~BestScoreForm()
         {
@@ -110,7 +115,7 @@ namespace StarDefender
             g.DrawImage(bitmap,new Rectangle(this.Width-(bitmap.Width * scale),this.Height-(bitmap.Height*scale),bitmap.Width*scale,bitmap.Height*scale),new Rectangle(0,0,bitmap.Width,bitmap.Height),GraphicsUnit.Pixel);
             StringFormat format = new StringFormat();
             format.Alignment = StringAlignment.Center;                        
-            g.DrawString("Best scores\nAsteroid Defender", bigFont, new SolidBrush(Color.Yellow), new Rectangle(0, 10*scale, this.Width, this.Height/3), format);
+            g.DrawString("Best scores\nAsteroid Defender", bigFont, Brushes.Yellow, new Rectangle(0, 10*scale, this.Width, this.Height/3), format);
             string result = "";
             // A negative score from the manager means no score has been saved for that level, so
             // zero is still shown as a real score.
@@ -134,7 +139,8 @@ namespace StarDefender
             }
             // Scores start one third of the way down, below the title band drawn into the top
             // third.
-            g.DrawString(result,mediumFont,new SolidBrush(Color.Wheat),new Rectangle(0,this.Height/3,this.Width,this.Height),format);
+            g.DrawString(result,mediumFont,Brushes.Wheat,new Rectangle(0,this.Height/3,this.Width,this.Height),format);
+            format.Dispose();
         }
 
     }

@@ -278,7 +278,7 @@ namespace StarDefender
                     double angle = Math.Asin((p1.Y - p2.Y) / r);
                     return (int)((90 - angle * 180 / System.Math.PI));
                 }
-                if (p2.Y > p1.Y)
+                if (p2.Y > p1.Y || p2.X > p1.X)
                 {
                     double angle = Math.Asin((p2.X - p1.X) / r);
                     return (int)(180 - angle * 180 / Math.PI);
@@ -297,8 +297,7 @@ namespace StarDefender
                     return (int)(180 + angle * 180 / Math.PI);
                 }
             }
-            // This is reached only when both branches above fall through, for example when the two
-            // points coincide.
+            // This is reached only when the two points coincide.
             return 0;
         }
     
@@ -759,7 +758,7 @@ namespace StarDefender
                 }
                 defenderBullets[i].Move();
             }
-            for (int i = 0; i < defenderBullets.Count; i++)
+            for (int i = defenderBullets.Count - 1; i >= 0; i--)
             {
                 if (defenderBullets[i].remove == 1)
                 {
@@ -821,7 +820,7 @@ namespace StarDefender
 
             // clean up GameObjects
             int remove_live_count = 0;
-            for (int i = 0; i < gameObjects.Count; i++)
+            for (int i = gameObjects.Count - 1; i >= 0; i--)
             {
                 if (gameObjects[i].remove == 1)
                 {
@@ -840,18 +839,23 @@ namespace StarDefender
             }
 
             // clean up AttackerBullets
-            for (int i = 0; i < attackerBullets.Count; i++)
+            for (int i = attackerBullets.Count - 1; i >= 0; i--)
             {
                 if (attackerBullets[i].remove == 1)
                     attackerBullets.RemoveAt(i);
             }
 
             // clean up AttackerObjects
-            for (int i = 0; i < attackerObjects.Count; i++)
+            for (int i = attackerObjects.Count - 1; i >= 0; i--)
             {
                 if (attackerObjects[i].remove == 1)
                 {
                     attackerObjects.RemoveAt(i);
+                    // Bullets stay on their ships: later indices move down one, and a bullet at
+                    // the removed ship loses its target.
+                    for (int j = 0; j < defenderBullets.Count; j++)
+                        if (defenderBullets[j].attacker_index >= i)
+                            defenderBullets[j].attacker_index = defenderBullets[j].attacker_index == i ? -1 : defenderBullets[j].attacker_index - 1;
                     // Kills are counted when the attacker is removed, not when KillAttacker is
                     // called.
                     kills++;
@@ -865,8 +869,8 @@ namespace StarDefender
 
         public void CheckEndGame()
         {
-            // The end check is armed only after the first build attempt, so a fresh game with no
-            // buildings does not end at once.
+            // The end check is armed only once the first building is placed, so a fresh game with
+            // no buildings does not end at once.
             if (build_started == true && gameObjects.Count == 0)
             {
                 gameState = GameState.EndGame;
@@ -952,6 +956,7 @@ namespace StarDefender
             attackerBullets.Clear();
             attackerObjects.Clear();
             defenderBullets.Clear();
+            connectionList.Clear();
 
             // The screen size is given to the map after Generate, and btnSize is read from the
             // minimap size before InitUI(Game) builds the buttons with it.
@@ -998,7 +1003,7 @@ namespace StarDefender
                 // The row height is measured from the newest message and used for all three rows.
                 SizeF str_size = g.MeasureString(messages[0], smallFont);
 
-                messageFontBrush = new SolidBrush(messages_color[j]);
+                messageFontBrush.Color = messages_color[j];
 
                 // Rows stack upward from newest to oldest. In portrait they sit just above the
                 // minimap strip; in landscape they sit at the bottom, to the right of the minimap.
@@ -1211,7 +1216,7 @@ namespace StarDefender
             
             // The HUD text is drawn over the top 50 px of the screen (100 px at scale 2).
             g.DrawString("Minerals: " + minerals.ToString() + "\nEnergy: " + energy + "\nKills: " + kills.ToString(),
-                         mediumFont, new SolidBrush(Color.White), new Rectangle(0, 0, Width, 50 * scaleFactor));
+                         mediumFont, Brushes.White, new Rectangle(0, 0, Width, 50 * scaleFactor));
 	        energyRelayBtn.Draw(g);
             
 		    solarStationBtn.Draw(g);
@@ -1229,13 +1234,13 @@ namespace StarDefender
                 if (energy <= 0)
                 {
                     g.DrawString("No power!\n\nBuild solar station and energy relays\nWith no power cannon will not shot. ",
-                                                  mediumFont, new SolidBrush(Color.Orange),
+                                                  mediumFont, Brushes.Orange,
                                                   new Rectangle(0, Height / 10, Width, 2 * Height / 3), str);
                 }
                 else
                 {
                     g.DrawString("Low power!\n\nBuild solar station and energy relays\nWith no power cannon will not shot. ",
-                                           mediumFont, new SolidBrush(Color.LightGray),
+                                           mediumFont, Brushes.LightGray,
                                            new Rectangle(0, Height / 10, Width, 2 * Height / 3), str);
                 }
             }
@@ -1271,6 +1276,7 @@ namespace StarDefender
                 DrawGame(g);
             if (gameState == GameState.MainMenu)
                 DrawMainMenu(g);
+		    g.Dispose();
 		    e.Graphics.DrawImage(m_backBitmap, 0, 0);
 		}
 
@@ -1488,17 +1494,17 @@ namespace StarDefender
 
                 }
             }
-            // Relays pass power on over repeated passes until a pass adds no link. A chain such as
-            // solar station, relay, relay, cannon may need several passes. Each new link marks one
-            // more object as connected, and connected objects are skipped, so the number of passes
-            // is bounded by the object count.
+            // Connected relays pass power on over repeated passes until a pass adds no link. A
+            // chain such as solar station, relay, relay, cannon may need several passes. Each new
+            // link marks one more object as connected, and connected objects are skipped, so the
+            // number of passes is bounded by the object count.
             bool end = false;
             while (!end)
             {
                 int connections = connectionList.Count;
                 for (int i = 0; i < gameObjects.Count; i++)
                 {
-                    if (gameObjects[i].type == GameObject.Type.EnergyRelay)
+                    if (gameObjects[i].type == GameObject.Type.EnergyRelay && gameObjects[i].connected)
                     {
                         for (int j = 0; j < gameObjects.Count; j++)
                         {
@@ -1610,7 +1616,6 @@ namespace StarDefender
                     {
 
                         GameObject go = new GameObject();
-                        build_started = true;
                         // The footprint is btnSize divided by this ratio and centred on the tap.
                         // For example, with btnSize 40 a relay is 20×20 with its corner 10 px up
                         // and left of the tap, and a cannon is 33×33.
@@ -1637,18 +1642,15 @@ namespace StarDefender
                         int new_y = go.y;
                         int new_w = go.width;
                         int new_h = go.height;
-                        // Overlap is tested by checking whether any corner of the new rectangle
-                        // lies strictly inside an existing building.
+                        // Overlap is tested by checking whether the new rectangle and an existing
+                        // building share any area; touching edges is allowed.
                         for (int c = 0; c < gameObjects.Count; c++)
                         {
                             int x1 = gameObjects[c].GetPX();
                             int x2 = gameObjects[c].GetPX() + gameObjects[c].GetWidth();
                             int y1 = gameObjects[c].GetPY();
                             int y2 = gameObjects[c].GetPY() + gameObjects[c].GetHeight();
-                            if ((new_x > x1 && new_x < x2 && new_y > y1 && new_y < y2) ||
-                                (new_x + new_w > x1 && new_x + new_w < x2 && new_y > y1 && new_y < y2) ||
-                                (new_x > x1 && new_x < x2 && new_y + new_h > y1 && new_y + new_h < y2) ||
-                                (new_x + new_w > x1 && new_x + new_w < x2 && new_y + new_h > y1 && new_y + new_h < y2))
+                            if (new_x < x2 && new_x + new_w > x1 && new_y < y2 && new_y + new_h > y1)
                             {
                                 AddMessage("Cannot put on another building", Color.Red);
                                 return;
@@ -1675,6 +1677,7 @@ namespace StarDefender
                         {
                             minerals -= go.mineral_cost;
                             gameObjects.Add(go);
+                            build_started = true;
                             CalculateNewConnections();
                             // A new building can be closer to some attackers, so every attacker
                             // re-picks its target.
@@ -1713,9 +1716,9 @@ namespace StarDefender
 
         public void LoadGame()
         {
-            StreamReader r = new StreamReader(strDataDir + "game.sav");
+            BinaryReader r = new BinaryReader(new FileStream(strDataDir + "game.sav", FileMode.Open));
 
-            int as_count = r.Read();
+            int as_count = r.ReadInt32();
             r.Close();
 
 

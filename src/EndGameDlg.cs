@@ -21,6 +21,11 @@ namespace StarDefender {
             if (disposing && (components != null)) {
                 components.Dispose();
             }
+            if (disposing) {
+                bigFont.Dispose();
+                mediumFont.Dispose();
+                strFormat.Dispose();
+            }
             base.Dispose(disposing);
         }
 
@@ -94,10 +99,11 @@ namespace StarDefender {
         }
 
         /// <summary>
-        /// Replaces the bitmap loaded in the constructor without disposing it, and the finalizer
-        /// later disposes whichever bitmap is held at that point.
+        /// Disposes the bitmap held so far, such as the one loaded in the constructor, and keeps b;
+        /// the finalizer later disposes whichever bitmap is held at that point.
         /// </summary>
         public void SetBitmap(Bitmap b) {
+            if (back_bitmap != null && back_bitmap != b) back_bitmap.Dispose();
             back_bitmap = b;
         }
 
@@ -112,7 +118,7 @@ namespace StarDefender {
             // its height, e.g. a 40-pixel title moves the text down 44 pixels.
             SizeF fSize = g.MeasureString("Game over", bigFont);
             int top = this.Height / 5;
-            g.DrawString("Game over", bigFont, new SolidBrush(Color.Yellow), new Rectangle(0,top, this.Width, this.Height/2), strFormat);
+            g.DrawString("Game over", bigFont, Brushes.Yellow, new Rectangle(0,top, this.Width, this.Height/2), strFormat);
             top += (int)(fSize.Height*1.1);
             // Waves, kills and losses are read from the main game form when painting, and only the
             // score is stored on this dialog.
@@ -122,7 +128,7 @@ namespace StarDefender {
             if (best_result != 0) {
                 str += "\n\nThis is best score for this difficulty level!";
             }            
-            g.DrawString(str, mediumFont, new SolidBrush(Color.Wheat), new Rectangle(0, top, this.Width, this.Height/2), strFormat);
+            g.DrawString(str, mediumFont, Brushes.Wheat, new Rectangle(0, top, this.Width, this.Height/2), strFormat);
         }
 
        

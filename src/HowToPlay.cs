@@ -20,6 +20,12 @@ namespace StarDefender
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                bitmap.Dispose();
+                bigFont.Dispose();
+                mediumFont.Dispose();
+            }
             base.Dispose(disposing);
         }
 
@@ -66,13 +72,14 @@ namespace StarDefender
             g.DrawImage(bitmap, new Rectangle(this.Width - (bitmap.Width * scale), this.Height - (bitmap.Height * scale), bitmap.Width * scale, bitmap.Height * scale), new Rectangle(0, 0, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel);
             StringFormat format = new StringFormat();
             format.Alignment = StringAlignment.Center;
-            g.DrawString("How to play", bigFont, new SolidBrush(Color.Yellow), new Rectangle(0, 10 * scale, this.Width, this.Height / 5), format);
+            g.DrawString("How to play", bigFont, Brushes.Yellow, new Rectangle(0, 10 * scale, this.Width, this.Height / 5), format);
             string text = "Build solar stations for power, and energy relays to pass it on to your other buildings.\n\n" +
                           "Extractors send drones to mine the asteroids for minerals.\n\n" +
                           "Laser, rocket and atomic cannons shoot the waves of enemy ships.\n\n" +
                           "Repair stations mend damaged buildings.\n\n" +
                           "Tap a button, then tap the map to build. Drag to move the view; tap the minimap to jump there.";
-            g.DrawString(text, mediumFont, new SolidBrush(Color.Wheat), new Rectangle(5, this.Height / 5, this.Width - 10, this.Height), format);
+            g.DrawString(text, mediumFont, Brushes.Wheat, new Rectangle(5, this.Height / 5, this.Width - 10, this.Height), format);
+            format.Dispose();
         }
     }
 }

@@ -150,10 +150,10 @@ namespace StarDefender
 
 			// The minimap sits in the bottom-left corner with a 2 pixel margin, so every marker
 			// adds 2 to x and starts y at screen_h-2-minimapH.
-			g.FillRectangle(new SolidBrush(Color.Black), new Rectangle(2, (screen_h-2)-minimapH, minimapW, minimapH));
-			g.DrawRectangle(new Pen(Color.Wheat), new Rectangle(2, (screen_h-2)-minimapH, minimapW, minimapH));
+			g.FillRectangle(Brushes.Black, new Rectangle(2, (screen_h-2)-minimapH, minimapW, minimapH));
+			g.DrawRectangle(Pens.Wheat, new Rectangle(2, (screen_h-2)-minimapH, minimapW, minimapH));
 
-			SolidBrush br = new SolidBrush(Color.White);
+			Brush br = Brushes.White;
 			for (int i = 0; i < asteroidList.Count; i++)
 			{				
 				int x = (int)((double)asteroidList[i].GetPX() / (double)width * (double)minimapW+2);
@@ -173,9 +173,10 @@ namespace StarDefender
 				int y = (int)((screen_h - 2) - (double)minimapH + (((double)(df.GetGameObjectPos(i).Y) / (double)height) * (double)minimapH));
 				g.FillEllipse(b, new Rectangle(x, y, sc*2, sc*2));
 			}
+			b.Dispose();
 			
 			obj_count = DefenderForm.GetInstance().GetAttackerCount();
-			SolidBrush br2 = new SolidBrush(Color.Red);
+			Brush br2 = Brushes.Red;
 			for (int i = 0; i < obj_count; i++)
 			{
 				Point p = df.GetAttackerPos(i);
@@ -186,7 +187,7 @@ namespace StarDefender
 			
 
 			Rectangle current_vp = new Rectangle(2+viewport_x, screen_h-minimapH-2+viewport_y, viewport_width, viewport_height);
-			g.DrawRectangle(new Pen(Color.White), current_vp);
+			g.DrawRectangle(Pens.White, current_vp);
 		}		
 		
 		public void SetDataDir(string s)
@@ -199,11 +200,11 @@ namespace StarDefender
 							
 			// Spent asteroids are reused in place instead of removed, so list indices held
 			// elsewhere stay valid.
+			Random r = new Random();
 			for(int i = 0;i<asteroidList.Count;i++)
 			{
 				if(asteroidList[i].GetMinerals() <= 0)
 				{
-					Random r = new Random();
 					// Respawn falls in the central half of the map, e.g. width 3000 gives x from
 					// 750 to 2249.
 					asteroidList[i].SetLocation(r.Next(width / 2) + width / 4, r.Next(height / 2) + height / 4);
@@ -343,7 +344,7 @@ namespace StarDefender
 		public void StartVP()
 		{
 			// Requires at least one asteroid; called on an empty list it throws.
-			SetVP(asteroidList[0].GetPX()+screen_w/2, asteroidList[0].GetPY() + screen_h / 2);
+			SetVP(asteroidList[0].GetPX()-screen_w/2, asteroidList[0].GetPY() - screen_h / 2);
 		}
 
 		public int GetWidth()

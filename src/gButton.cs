@@ -78,8 +78,8 @@ namespace StarDefender {
 					e.Graphics.FillRectangle(back_brush, new Rectangle(0, 0, this.ClientSize.Width, this.ClientSize.Height));
 					e.Graphics.DrawRectangle(pen, new Rectangle(0, 0, this.ClientSize.Width - 1, this.ClientSize.Height - 1));
 				} else {
-					e.Graphics.FillRectangle(new SolidBrush(Color.Gray), new Rectangle(0, 0, this.ClientSize.Width, this.ClientSize.Height));
-					e.Graphics.DrawRectangle(new Pen(Color.Black, 1f), new Rectangle(0, 0, this.ClientSize.Width - 1, this.ClientSize.Height - 1));
+					e.Graphics.FillRectangle(Brushes.Gray, new Rectangle(0, 0, this.ClientSize.Width, this.ClientSize.Height));
+					e.Graphics.DrawRectangle(Pens.Black, new Rectangle(0, 0, this.ClientSize.Width - 1, this.ClientSize.Height - 1));
 				}
 			}
 			e.Graphics.DrawString(this.Text, font, this.font_brush, this.Width / 2 - TextSize.Width / 2, this.Height / 2 - TextSize.Height / 2);

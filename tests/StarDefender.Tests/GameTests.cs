@@ -44,6 +44,12 @@ namespace StarDefender.Tests
             Assert.Equal(150L - 5 - 20, Game.Get<long>(form, "energy"));
             Assert.Equal(2, Game.Get<List<Connection>>(form, "connectionList").Count);
             Assert.Equal(2000L - 90 - 200 - 10, Game.Get<long>(form, "minerals"));
+
+            // Two relays in reach of each other but of nothing powered get no power.
+            var relay1 = Built(form, "energyRelayBtn", 30, 180);
+            var relay2 = Built(form, "energyRelayBtn", 90, 180);
+            Assert.False(relay1.connected || relay2.connected);
+            Assert.Equal(150L - 5 - 20, Game.Get<long>(form, "energy"));
         }
 
         [Fact]
@@ -53,9 +59,13 @@ namespace StarDefender.Tests
             Game.ClearField(100, 100);
             Game.Build(form, "solarStationBtn", 120, 120);
             Assert.Equal("Cannot put building on asteroid", LastMessage(form));
+            // A refused first tap does not end the game.
+            form.AdvanceFrame();
+            Assert.Equal("Game", Game.Get<object>(form, "gameState").ToString());
             Game.Tap(form, 40, 40);
             Game.Tap(form, 50, 50);
             Assert.Equal("Cannot put on another building", LastMessage(form));
+            Game.Tap(form, 40, 40);
             form.SetMinerals(100);
             Game.Tap(form, 40, 200);
             Assert.Equal("No minerals, build extractor", LastMessage(form));
@@ -114,10 +124,13 @@ namespace StarDefender.Tests
             Game.ClearField();
             Built(form, "solarStationBtn", 60, 60);
             Built(form, "laserCanonBtn", 120, 60);
+            // A burst ship ahead of it in the list is removed while the shot flies.
+            var gone = new AttackerObject { remove = 1 };
+            gone.SetPos(2000, 2000);
             var ship = new AttackerObject();
             ship.SetPos(140, 120);
-            Game.Get<List<AttackerObject>>(form, "attackerObjects").Add(ship);
-            for (int i = 0; i < 40 && ship.hit_points == 20; i++)
+            Game.Get<List<AttackerObject>>(form, "attackerObjects").AddRange(new[] { gone, ship });
+            for (int i = 0; i < 10 && ship.hit_points == 20; i++)
                 form.AdvanceFrame();
             Assert.Equal(20 - 6, ship.hit_points);
         }
@@ -138,6 +151,9 @@ namespace StarDefender.Tests
             Assert.InRange(ships.Count, 7, 10);
             Assert.All(ships, s => Assert.Equal(AttackerObject.Type.Scout, s.GetAttackerType()));
             Assert.StartsWith("Enemy ships detected: wave 1, ", LastMessage(form));
+            var battleShip = new AttackerObject();
+            battleShip.SetType(AttackerObject.Type.BattleShip);
+            Assert.True(battleShip.width > ships[0].width && battleShip.height > ships[0].height);
         }
 
         [Fact]

@@ -34,8 +34,11 @@ namespace StarDefender.Tests
         [Fact]
         public void EasyStartsAGameWithAsteroidsAndMinerals()
         {
-            var form = Game.StartEasy();
+            var form = Game.Start();
+            form.easyModeBtnClick(null, EventArgs.Empty);
             Assert.Equal("Game", Game.Get<object>(form, "gameState").ToString());
+            var start = Map.GetInstance().GetAsteroidList()[0];
+            Assert.True(form.ClientRectangle.Contains(start.GetPX() - Map.GetInstance().GetVPX(), start.GetPY() - Map.GetInstance().GetVPY()));
             Assert.True(Map.GetInstance().GetAsteroidList().Count >= 36);
             Assert.Equal(2000L, Game.Get<long>(form, "minerals"));
             foreach (var b in new[] { "solarStationBtn", "energyRelayBtn", "extractorBtn", "repairBtn" }.Select(n => Game.Get<ButtonControl>(form, n)))
