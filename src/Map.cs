@@ -110,28 +110,10 @@ namespace StarDefender
 				int astY1 = asteroidList[i].GetPY();
 				int astY2 = asteroidList[i].GetPY() + asteroidList[i].GetHeight();
 
-				// Only the four corners of the box are tested, with strict bounds, so a box
-				// enclosing an asteroid or touching its edge counts as no hit.
-				if(x > astX1 && x<astX2 &&
-					y>astY1 && y<astY2)
-				{
-					return true;
-				}
-
-				if (x+w > astX1 && x+w < astX2 &&
-					y > astY1 && y < astY2)
-				{
-					return true;
-				}
-
-				if (x > astX1 && x< astX2 &&
-					y+h > astY1 && y+h < astY2)
-				{
-					return true;
-				}
-
-				if (x+w > astX1 && x+w< astX2 &&
-					y+h > astY1 && y+h < astY2)
+				// The box hits when it shares any area with the asteroid, also when it encloses it;
+				// touching its edge counts as no hit.
+				if(x < astX2 && x+w > astX1 &&
+					y < astY2 && y+h > astY1)
 				{
 					return true;
 				}

@@ -34,7 +34,7 @@ namespace StarDefender.Tests
         /// Shows a new game form at a phone's maximized size and runs frames until the demo's About
         /// dialog has come and gone; the frame timer is then stopped, so a test advances frames itself.
         /// </summary>
-        public static DefenderForm Start()
+        public static DefenderForm Start(int width = 240, int height = 320)
         {
             Closed.Clear();
             OnDialog = null;
@@ -52,7 +52,7 @@ namespace StarDefender.Tests
             closer.Start();
             var form = new DefenderForm();
             form.Show();
-            form.Size = new Size(240, 320);
+            form.Size = new Size(width, height);
             var until = DateTime.Now.AddSeconds(10);
             while (!Closed.Any(f => f is AboutForm) && DateTime.Now < until)
                 Application.DoEvents();
@@ -60,9 +60,9 @@ namespace StarDefender.Tests
             return form;
         }
 
-        public static DefenderForm StartEasy()
+        public static DefenderForm StartEasy(int width = 240, int height = 320)
         {
-            var form = Start();
+            var form = Start(width, height);
             form.easyModeBtnClick(null, EventArgs.Empty);
             Map.GetInstance().SetVP(0, 0);
             return form;

@@ -55,7 +55,8 @@ namespace StarDefender.Tests
         [Fact]
         public void BuildingIsRefusedOnAsteroidsBuildingsAndWithoutMinerals()
         {
-            var form = Game.StartEasy();
+            // On a 480x640 screen a station is larger than an asteroid: a tap on its centre encloses it.
+            var form = Game.StartEasy(480, 640);
             Game.ClearField(100, 100);
             Game.Build(form, "solarStationBtn", 120, 120);
             Assert.Equal("Cannot put building on asteroid", LastMessage(form));
