@@ -17,8 +17,8 @@ namespace StarDefender {
 		public int dest_y;
 		public int angle;
 		public int speed;
-		public int dx;
-		public int dy;
+		public int drawing_off_x;
+		public int drawing_off_y;
 		private SinCosTable sinCosTable;
 		public int remove;
 		public int moved;
@@ -28,23 +28,23 @@ namespace StarDefender {
 			type = t;
 			brush = new SolidBrush(Color.White);
 			damage = 1;
-			if (type == 0) {
+			if (type == Type.ScoutBullet) {
 				brush = new SolidBrush(Color.White);
 				damage = 2;
 			}
-			if (type == 1) {
+			if (type == Type.SmallDestroyerBullet) {
 				brush = new SolidBrush(Color.Yellow);
 				damage = 4;
 			}
-			if (type == 2){
+			if (type == Type.DestroyerBullet){
 				brush = new SolidBrush(Color.LightGreen);
 				damage = 5;
 			}
-			if (type == 3) {
+			if (type == Type.CruiserBullet) {
 				brush = new SolidBrush(Color.LightBlue);
 				damage=7;
 			}
-			if (type == 4) {
+			if (type == Type.BattleShipBullet) {
 				brush = new SolidBrush(Color.Red);
 				damage=9;
 			}
@@ -57,16 +57,12 @@ namespace StarDefender {
 		}
 
 		public void Draw(Graphics g) {
-			// dx and dy here are the scroll offset fields, not the movement step.
-			g.FillRectangle(brush, new Rectangle((int)px - dx, (int)py - dy, 4, 4));
+			g.FillRectangle(brush, new Rectangle((int)px - drawing_off_x, (int)py - drawing_off_y, 4, 4));
 		}
 
 		public void Move() {
-			double dx= 0;
-			double dy= 0;		
-
-			dx = (speed * sinCosTable.Sin(angle));
-			dy = (-speed * sinCosTable.Cos(angle));
+			double dx = speed * sinCosTable.Sin(angle);
+			double dy = -speed * sinCosTable.Cos(angle);
 			// moved counts frames without progress; once the bullet sits on its destination for
 			// more than 3 frames it is marked for removal.
 			moved++;
@@ -87,8 +83,8 @@ namespace StarDefender {
 			if (moved > 3) remove = 1;
 		}
 		public void SetDrawingOffset(int x, int y) {
-			dx = x;
-			dy = y;
+			drawing_off_x = x;
+			drawing_off_y = y;
 		}
 	}
 }
