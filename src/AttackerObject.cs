@@ -20,7 +20,7 @@ namespace StarDefender {
 		private int drawing_off_x;
 		private int drawing_off_y;
 		public int angle;
-		public int desc_angle;
+		public int dest_angle;
 		private double speed;
 		private Point[] points;
 		private Point[] drawing_points;
@@ -54,7 +54,7 @@ namespace StarDefender {
 			double dx = target_x - px;
 			double dy = target_y - py;
 			double d =System.Math.Sqrt(dx * dx + dy * dy);
-			if (d < shoot_range && System.Math.Abs(desc_angle - angle) < 5 && shot_timer < 0)
+			if (d < shoot_range && System.Math.Abs(dest_angle - angle) < 5 && shot_timer < 0)
 				return true;
 			return false;
 		}
@@ -239,24 +239,22 @@ namespace StarDefender {
 		public int Move() {
 			int need_redraw = 0;
 			if (exploding == 0) {
-				desc_angle = DefenderForm.GetInstance().CalcAngle(new Point((int)px, (int)py), new Point((int)dest_x, (int)dest_y));
+				dest_angle = DefenderForm.GetInstance().CalcAngle(new Point((int)px, (int)py), new Point((int)dest_x, (int)dest_y));
 				// Turns in steps of 8 degrees per unit of base speed (a scout turns 40 per frame)
 				// until within that step, then snaps to the exact heading.
-				if (System.Math.Abs(desc_angle - angle) > speed / scaleFactor * 8) {
-					if (desc_angle > angle)
+				if (System.Math.Abs(dest_angle - angle) > speed / scaleFactor * 8) {
+					if (dest_angle > angle)
 						angle += (int)speed / scaleFactor * 8;
 					else
 						angle -= (int)speed / scaleFactor * 8;
 					need_redraw = 1;
 				}
-				else if (desc_angle != angle) {
-					angle = desc_angle;
+				else if (dest_angle != angle) {
+					angle = dest_angle;
 					need_redraw = 1;
 				}
-				double dx= 0;
-				double dy= 0;		
-				dx = (speed * sinCosTable.Sin(angle));
-				dy = (-speed * sinCosTable.Cos(angle));
+				double dx = speed * sinCosTable.Sin(angle);
+				double dy = -speed * sinCosTable.Cos(angle);
 				// Each axis snaps to the destination once it is closer than one step, so the ship
 				// stops exactly on it instead of overshooting.
 				if (px != dest_x) {
