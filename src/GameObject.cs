@@ -50,19 +50,19 @@ namespace StarDefender {
 			public Point dest;
 
 			/// <summary>
-			/// Steps toward (dx, dy) and returns true once there.
+			/// Steps toward (to_x, to_y) and returns true once there.
 			/// </summary>
-			public bool MoveTo(int dx, int dy, int speed) {
-				double ddx = dx - x;
-				double ddy = dy - y;
-				double d = Math.Sqrt(ddx * ddx + ddy * ddy);
+			public bool MoveTo(int to_x, int to_y, int speed) {
+				double dx = to_x - x;
+				double dy = to_y - y;
+				double d = Math.Sqrt(dx * dx + dy * dy);
 				if (d <= speed) {
-					x = dx;
-					y = dy;
+					x = to_x;
+					y = to_y;
 					return true;
 				}
-				x += ddx * speed / d;
-				y += ddy * speed / d;
+				x += dx * speed / d;
+				y += dy * speed / d;
 				return false;
 			}
 		}
