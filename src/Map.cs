@@ -125,22 +125,21 @@ namespace StarDefender
 		{
 			// Scales screen and viewport sizes from map units to minimap pixels, e.g. screen 1000
 			// on a map 3000 wide with a minimap 200 wide gives a 66 pixel frame.
-			int viewport_width = (int)((float)screen_w / (float)width * (float)minimapW);
-			int viewport_x = (int)((float)vpx / (float)width * (float)minimapW);				
-			int viewport_height = (int)((float)screen_h / (float)height * (float)minimapH);
-			int viewport_y = (int)((float)vpy / (float)height * (float)minimapH);
+			int viewport_width = (int)((float)screen_w / width * minimapW);
+			int viewport_x = (int)((float)vpx / width * minimapW);				
+			int viewport_height = (int)((float)screen_h / height * minimapH);
+			int viewport_y = (int)((float)vpy / height * minimapH);
 
 			// The minimap sits in the bottom-left corner with a 2 pixel margin, so every marker
 			// adds 2 to x and starts y at screen_h-2-minimapH.
 			g.FillRectangle(Brushes.Black, new Rectangle(2, (screen_h-2)-minimapH, minimapW, minimapH));
 			g.DrawRectangle(Pens.Wheat, new Rectangle(2, (screen_h-2)-minimapH, minimapW, minimapH));
 
-			Brush br = Brushes.White;
 			for (int i = 0; i < asteroidList.Count; i++)
 			{				
-				int x = (int)((double)asteroidList[i].GetPX() / (double)width * (double)minimapW+2);
-				int y = (int)((screen_h-2)-(double)minimapH+((((double)asteroidList[i].GetPY() / (double)height) * (double)minimapH)));
-				g.FillRectangle(br, new Rectangle(x,y, DefenderForm.GetInstance().GetScaleFactor(),DefenderForm.GetInstance().GetScaleFactor()));
+				int x = (int)((double)asteroidList[i].GetPX() / width * minimapW+2);
+				int y = (int)((screen_h-2)-minimapH+((double)asteroidList[i].GetPY() / height * minimapH));
+				g.FillRectangle(Brushes.White, new Rectangle(x,y, DefenderForm.GetInstance().GetScaleFactor(),DefenderForm.GetInstance().GetScaleFactor()));
 			}
 
 			
@@ -151,20 +150,19 @@ namespace StarDefender
 			for (int i = 0; i < obj_count; i++)
 			{
 				Point p = df.GetGameObjectPos(i);
-				int x = (int)((double)(p.X) / (double)width * minimapW+2);
-				int y = (int)((screen_h - 2) - (double)minimapH + (((double)(df.GetGameObjectPos(i).Y) / (double)height) * (double)minimapH));
+				int x = (int)((double)p.X / width * minimapW+2);
+				int y = (int)((screen_h - 2) - minimapH + ((double)p.Y / height * minimapH));
 				g.FillEllipse(b, new Rectangle(x, y, sc*2, sc*2));
 			}
 			b.Dispose();
 			
 			obj_count = DefenderForm.GetInstance().GetAttackerCount();
-			Brush br2 = Brushes.Red;
 			for (int i = 0; i < obj_count; i++)
 			{
 				Point p = df.GetAttackerPos(i);
-				int x = (int)((double)(p.X) / (double)width * (double)minimapW+2);
-				int y = (int)((screen_h - 2) - (double)minimapH + ((((double)(df.GetAttackerPos(i).Y) / (double)height) * minimapH)));
-				g.FillRectangle(br2, new Rectangle(x, y, sc, sc));
+				int x = (int)((double)p.X / width * minimapW+2);
+				int y = (int)((screen_h - 2) - minimapH + ((double)p.Y / height * minimapH));
+				g.FillRectangle(Brushes.Red, new Rectangle(x, y, sc, sc));
 			}
 			
 
@@ -285,8 +283,8 @@ namespace StarDefender
 
 
 					ast2.SetLocation(x,y);
-					int rastos = r.Next(14)+1;
-					ast2.SetBitmap(strDataDir + "a"+rastos.ToString()+".png");
+					int ast2Type = r.Next(14)+1;
+					ast2.SetBitmap(strDataDir + "a"+ast2Type.ToString()+".png");
 					asteroidList.Add(ast2);
 					// to_gen is only checked between generations, so more than 35 extra asteroids
 					// can be made: 1, 2, 4, 8, 16, 32 gives 63 in total.
