@@ -74,7 +74,7 @@ namespace StarDefender
         private Map map;
         private int scaleFactor;
         private bool is_landscape;
-        private ButtonControl energyRelayBtn, laserCanonBtn, rocketCannonBtn, 
+        private ButtonControl energyRelayBtn, laserCannonBtn, rocketCannonBtn, 
                               solarStationBtn, atomicCannonBtn, extractorBtn, cancelBtn;
 
         private ButtonControl repairBtn;
@@ -193,9 +193,8 @@ namespace StarDefender
         {
             for (int i = 0; i < gameObjects.Count; i++)
             {
-                // Returns the first building below full health whose state is 1, or -1 when there
-                // is none.
-                if (gameObjects[i].GetHitPoints() < gameObjects[i].GetMaxHitPoints() && gameObjects[i].GetState() == 1)
+                // Returns the first built building below full health, or -1 when there is none.
+                if (gameObjects[i].GetHitPoints() < gameObjects[i].GetMaxHitPoints() && gameObjects[i].GetState() == GameObject.State.Normal)
                     return i;
 
             }
@@ -222,10 +221,8 @@ namespace StarDefender
                 return;
             }
 
-            double min_dist = 0;
-            double dist = 0;
             // This is a starting upper bound for the nearest-building search.
-            min_dist = 5000000;
+            double min_dist = 5000000;
 
             // If no building has hit points above zero, index 0 is used as the target.
             int target_obj_i = 0;
@@ -233,7 +230,7 @@ namespace StarDefender
             {
                 // This distance is measured from each building's top-left corner, while the
                 // destination set below uses its centre.
-                dist = Math.Sqrt((gameObjects[j].x - attackerObjects[i].px) * (gameObjects[j].x - attackerObjects[i].px) +
+                double dist = Math.Sqrt((gameObjects[j].x - attackerObjects[i].px) * (gameObjects[j].x - attackerObjects[i].px) +
                                  (gameObjects[j].y - attackerObjects[i].py) * (gameObjects[j].y - attackerObjects[i].py));
                 if (dist < min_dist && gameObjects[j].GetHitPoints() > 0)
                 {
@@ -276,7 +273,7 @@ namespace StarDefender
                 if (p1.Y > p2.Y)
                 {
                     double angle = Math.Asin((p1.Y - p2.Y) / r);
-                    return (int)((90 - angle * 180 / System.Math.PI));
+                    return (int)(90 - angle * 180 / Math.PI);
                 }
                 if (p2.Y > p1.Y || p2.X > p1.X)
                 {
@@ -533,10 +530,10 @@ namespace StarDefender
                 energyRelayBtn.SetValue(10);
                 energyRelayBtn.SetBitmap(strDataDir + "energy_relay.png");
                 
-                laserCanonBtn = new ButtonControl();
-                laserCanonBtn.SetSize(btnSize, btnSize);
-                laserCanonBtn.SetValue(90);
-                laserCanonBtn.SetBitmap(strDataDir + "laser_cannon.png");
+                laserCannonBtn = new ButtonControl();
+                laserCannonBtn.SetSize(btnSize, btnSize);
+                laserCannonBtn.SetValue(90);
+                laserCannonBtn.SetBitmap(strDataDir + "laser_cannon.png");
 
                 rocketCannonBtn = new ButtonControl();
                 rocketCannonBtn.SetSize(btnSize, btnSize);
@@ -1033,10 +1030,10 @@ namespace StarDefender
                 {
                     int px = gameObjects[i].x - map.GetVPX();
                     int py = gameObjects[i].y - map.GetVPY();
-                    int x = gameObjects[i].width;
-                    int y = gameObjects[i].height;
+                    int obj_w = gameObjects[i].width;
+                    int obj_h = gameObjects[i].height;
                     // Buildings entirely outside the viewport are skipped.
-                    if (px + x >= 0 && py + y >= 0 && px <= Width && py <= Height)
+                    if (px + obj_w >= 0 && py + obj_h >= 0 && px <= Width && py <= Height)
                     {
                         int j = 0;
                         if (gameObjects[i].type == GameObject.Type.SolarStation)
@@ -1057,7 +1054,7 @@ namespace StarDefender
                         Color transparent = gameObjectBitmaps[j].GetPixel(0, 0);
                         attr.SetColorKey(transparent, transparent);
                     	g.DrawImage(gameObjectBitmaps[j],
-			            new Rectangle(px, py, x, y), 
+			            new Rectangle(px, py, obj_w, obj_h), 
 			            0, 0,			// upper-left corner of source rectangle
 				        gameObjectBitmaps[j].Width,	    // width of source rectangle
 				        gameObjectBitmaps[j].Height,   // height of source rectangle
@@ -1066,7 +1063,7 @@ namespace StarDefender
                         // The health bar fill follows the hit-point ratio: green above 50%, yellow
                         // from 25% up to 50%, red at 25% or below. For example, 30 of 80 gives
                         // 0.375, a yellow bar 37.5% wide.
-                        double r = (double)gameObjects[i].GetHitPoints() / (double)gameObjects[i].GetMaxHitPoints();
+                        double r = (double)gameObjects[i].GetHitPoints() / gameObjects[i].GetMaxHitPoints();
                         int w = (int)(r * gameObjects[i].width);
                         if (r > 0.5)
                             g.FillRectangle(green_brush, new Rectangle(px, py - 4 * scaleFactor, w, 3 * scaleFactor));
@@ -1220,7 +1217,7 @@ namespace StarDefender
 	        energyRelayBtn.Draw(g);
             
 		    solarStationBtn.Draw(g);
-	        laserCanonBtn.Draw(g);
+	        laserCannonBtn.Draw(g);
             rocketCannonBtn.Draw(g);
             atomicCannonBtn.Draw(g);
             extractorBtn.Draw(g);
@@ -1295,10 +1292,10 @@ namespace StarDefender
             if (!is_landscape)
             {
                 solarStationBtn.SetPos(map.GetMinimapW() + 4, Height - btnSize - 1);
-                laserCanonBtn.SetPos(map.GetMinimapW() + 4, solarStationBtn.GetPos().Y - laserCanonBtn.GetSize().Height - 1);
+                laserCannonBtn.SetPos(map.GetMinimapW() + 4, solarStationBtn.GetPos().Y - laserCannonBtn.GetSize().Height - 1);
 
                 energyRelayBtn.SetPos(solarStationBtn.GetPos().X + 1 + solarStationBtn.GetSize().Width, solarStationBtn.GetPos().Y);
-                rocketCannonBtn.SetPos(solarStationBtn.GetPos().X + 1 + solarStationBtn.GetSize().Width, solarStationBtn.GetPos().Y - laserCanonBtn.GetSize().Height - 1);
+                rocketCannonBtn.SetPos(solarStationBtn.GetPos().X + 1 + solarStationBtn.GetSize().Width, solarStationBtn.GetPos().Y - laserCannonBtn.GetSize().Height - 1);
 
                 extractorBtn.SetPos(energyRelayBtn.GetPos().X + 1 + energyRelayBtn.GetSize().Width, energyRelayBtn.GetPos().Y);
                 atomicCannonBtn.SetPos(energyRelayBtn.GetPos().X + 1 + energyRelayBtn.GetSize().Width, energyRelayBtn.GetPos().Y - atomicCannonBtn.GetSize().Height - 1);
@@ -1313,7 +1310,7 @@ namespace StarDefender
                 energyRelayBtn.SetPos(0, solarStationBtn.GetPos().Y + solarStationBtn.GetSize().Height + 1);
                 extractorBtn.SetPos(0, energyRelayBtn.GetPos().Y + energyRelayBtn.GetSize().Height + 1);
 
-                laserCanonBtn.SetPos(solarStationBtn.GetSize().Width + 1, 0);
+                laserCannonBtn.SetPos(solarStationBtn.GetSize().Width + 1, 0);
                 rocketCannonBtn.SetPos(solarStationBtn.GetSize().Width + 1, solarStationBtn.GetPos().Y + solarStationBtn.GetSize().Height + 1);
                 atomicCannonBtn.SetPos(solarStationBtn.GetSize().Width + 1, energyRelayBtn.GetPos().Y + energyRelayBtn.GetSize().Height + 1);
 
@@ -1422,9 +1419,9 @@ namespace StarDefender
 					// width's share of the map, so the view roughly centres on the tap. For
 					// example, with a 100 px minimap, a 1000 px map and a 240 px screen, a tap at
 					// 50 gives 0.5 - 0.12 = 0.38, so x becomes 380.
-					float ratio_x = (float)mm_x/(float)bmp_w - (float)Width/(float)map.GetWidth() / 2;
+					float ratio_x = (float)mm_x/bmp_w - (float)Width/map.GetWidth() / 2;
 					// The vertical shift is a quarter of the screen height's share, not half.
-					float ratio_y = (float)mm_y/(float)bmp_h - (float)Height/(float)map.GetHeight() / 4 ;
+					float ratio_y = (float)mm_y/bmp_h - (float)Height/map.GetHeight() / 4 ;
 
 					int new_x = (int)(map.GetWidth() * ratio_x);
 					int new_y = (int)(map.GetHeight() * ratio_y);
@@ -1444,7 +1441,7 @@ namespace StarDefender
         {
             energyRelayBtn.Unselect();
             solarStationBtn.Unselect();
-            laserCanonBtn.Unselect();
+            laserCannonBtn.Unselect();
             atomicCannonBtn.Unselect();
             extractorBtn.Unselect();
             repairBtn.Unselect();
@@ -1562,10 +1559,10 @@ namespace StarDefender
                     AddMessage("Solar station selected", Color.Wheat);
                     buildMode = BuildMode.solarStation;
                 }
-                if (laserCanonBtn.SetSelected(e.X, e.Y))
+                if (laserCannonBtn.SetSelected(e.X, e.Y))
                 {
                     UnselectButtons();
-                    laserCanonBtn.Select();
+                    laserCannonBtn.Select();
                     AddMessage("Laser cannon selected", Color.Wheat);
                     buildMode = BuildMode.laserCannon;
                 }
@@ -1638,10 +1635,6 @@ namespace StarDefender
                             AddMessage("Cannot put building on asteroid", Color.Red);
                             return;
                         }
-                        int new_x = go.x;
-                        int new_y = go.y;
-                        int new_w = go.width;
-                        int new_h = go.height;
                         // Overlap is tested by checking whether the new rectangle and an existing
                         // building share any area; touching edges is allowed.
                         for (int c = 0; c < gameObjects.Count; c++)
@@ -1650,7 +1643,7 @@ namespace StarDefender
                             int x2 = gameObjects[c].GetPX() + gameObjects[c].GetWidth();
                             int y1 = gameObjects[c].GetPY();
                             int y2 = gameObjects[c].GetPY() + gameObjects[c].GetHeight();
-                            if (new_x < x2 && new_x + new_w > x1 && new_y < y2 && new_y + new_h > y1)
+                            if (go.x < x2 && go.x + go.width > x1 && go.y < y2 && go.y + go.height > y1)
                             {
                                 AddMessage("Cannot put on another building", Color.Red);
                                 return;

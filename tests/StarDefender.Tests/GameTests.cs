@@ -26,7 +26,7 @@ namespace StarDefender.Tests
         {
             var form = Game.StartEasy();
             Game.ClearField();
-            Game.Build(form, "laserCanonBtn", 220, 60);
+            Game.Build(form, "laserCannonBtn", 220, 60);
             var laser = Game.Buildings(form)[0];
             Assert.Equal(1910L, Game.Get<long>(form, "minerals"));
             Game.Frames(form, 50);
@@ -79,7 +79,7 @@ namespace StarDefender.Tests
         {
             var form = Game.StartEasy();
             Game.ClearField();
-            var laser = Game.Get<ButtonControl>(form, "laserCanonBtn").GetPos();
+            var laser = Game.Get<ButtonControl>(form, "laserCannonBtn").GetPos();
             Game.Tap(form, laser.X + 2, laser.Y + 2);
             Assert.Equal("Laser cannon selected", LastMessage(form));
             Assert.Equal("laserCannon", Game.Get<object>(form, "buildMode").ToString());
@@ -124,7 +124,7 @@ namespace StarDefender.Tests
             var form = Game.StartEasy();
             Game.ClearField();
             Built(form, "solarStationBtn", 60, 60);
-            Built(form, "laserCanonBtn", 120, 60);
+            Built(form, "laserCannonBtn", 120, 60);
             // A burst ship ahead of it in the list is removed while the shot flies.
             var gone = new AttackerObject { remove = 1 };
             gone.SetPos(2000, 2000);
