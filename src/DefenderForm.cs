@@ -1226,19 +1226,17 @@ namespace StarDefender
             DrawMessages(g);
             if (energy <= 100)
             {
-                StringFormat str = new StringFormat();
-                str.Alignment = StringAlignment.Center;
                 if (energy <= 0)
                 {
                     g.DrawString("No power!\n\nBuild solar station and energy relays\nWith no power cannon will not shot. ",
                                                   mediumFont, Brushes.Orange,
-                                                  new Rectangle(0, Height / 10, Width, 2 * Height / 3), str);
+                                                  new Rectangle(0, Height / 10, Width, 2 * Height / 3), strCenter);
                 }
                 else
                 {
                     g.DrawString("Low power!\n\nBuild solar station and energy relays\nWith no power cannon will not shot. ",
                                            mediumFont, Brushes.LightGray,
-                                           new Rectangle(0, Height / 10, Width, 2 * Height / 3), str);
+                                           new Rectangle(0, Height / 10, Width, 2 * Height / 3), strCenter);
                 }
             }
 
@@ -1247,18 +1245,15 @@ namespace StarDefender
 
         public void DrawMainMenu(Graphics g)
         {
-            g.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, Width, Height));
+            g.FillRectangle(game_back_brush, new Rectangle(0, 0, Width, Height));
             g.DrawImage(menu_back_bitmap,
                         new Rectangle(Width - menu_back_bitmap.Width * scaleFactor,
                                       Height - menu_back_bitmap.Height * scaleFactor,
                                       menu_back_bitmap.Width * scaleFactor,
                                       menu_back_bitmap.Height * scaleFactor),
                         new Rectangle(0, 0, menu_back_bitmap.Width, menu_back_bitmap.Height), GraphicsUnit.Pixel);
-            StringFormat str = new StringFormat();
-            str.Alignment = StringAlignment.Center;
-
-            g.DrawString("Asteroid Defender", bigFont, new SolidBrush(Color.Yellow),
-                                              new Rectangle(0, 10 * scaleFactor, Width, Height / 3), str);
+            g.DrawString("Asteroid Defender", bigFont, yellow_brush,
+                                              new Rectangle(0, 10 * scaleFactor, Width, Height / 3), strCenter);
 
         }
 
