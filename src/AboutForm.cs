@@ -129,9 +129,9 @@ namespace StarDefender {
 
             // Takes the shorter side so the button has the same size in portrait and landscape:
             // 85% by 15%, e.g. 204x36 for a 240-wide form.
-            int wy = this.Width;
-            if (this.Width > this.Height) wy = this.Height;
-            sellavexUrlBtn.Size = new Size((int)(wy*0.85), (int)(wy*0.15));          
+            int short_side = this.Width;
+            if (this.Width > this.Height) short_side = this.Height;
+            sellavexUrlBtn.Size = new Size((int)(short_side*0.85), (int)(short_side*0.15));          
             this.Controls.Add(sellavexUrlBtn);
             sellavexUrlBtn.Click += new EventHandler(this.linkClicked);
             // Runs the demo expiry check each time the form opens, and again when it is closed
