@@ -5,7 +5,7 @@ using System.Drawing.Imaging;
 namespace StarDefender {
 	/// <summary>
 	/// A build button drawn by the form into its own back buffer: the building's image with its
-	/// cost on top, framed while selected. The form hit-tests it with SetSelected.
+	/// cost on top, framed while selected. The form hit-tests it with Contains.
 	/// </summary>
 	class ButtonControl {
 		Bitmap bitmap;
@@ -56,7 +56,7 @@ namespace StarDefender {
 		/// <summary>
 		/// True when the tap at x, y falls on the button.
 		/// </summary>
-		public bool SetSelected(int x, int y) {
+		public bool Contains(int x, int y) {
 			return new Rectangle(pos, size).Contains(x, y);
 		}
 

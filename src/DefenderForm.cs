@@ -1540,55 +1540,55 @@ namespace StarDefender
             {
                 // Every button is hit-tested in turn. The last one that matches sets the build
                 // mode and message.
-                if (energyRelayBtn.SetSelected(e.X, e.Y))
+                if (energyRelayBtn.Contains(e.X, e.Y))
                 {
                     UnselectButtons();
                     energyRelayBtn.Select();
                     AddMessage("Energy relay selected", Color.Wheat);
                     buildMode = BuildMode.energyRelay;
                 }
-                if (solarStationBtn.SetSelected(e.X, e.Y))
+                if (solarStationBtn.Contains(e.X, e.Y))
                 {
                     UnselectButtons();
                     solarStationBtn.Select();
                     AddMessage("Solar station selected", Color.Wheat);
                     buildMode = BuildMode.solarStation;
                 }
-                if (laserCannonBtn.SetSelected(e.X, e.Y))
+                if (laserCannonBtn.Contains(e.X, e.Y))
                 {
                     UnselectButtons();
                     laserCannonBtn.Select();
                     AddMessage("Laser cannon selected", Color.Wheat);
                     buildMode = BuildMode.laserCannon;
                 }
-                if (rocketCannonBtn.SetSelected(e.X, e.Y))
+                if (rocketCannonBtn.Contains(e.X, e.Y))
                 {
                     UnselectButtons();
                     rocketCannonBtn.Select();
                     AddMessage("Rocket cannon selected", Color.Wheat);
                     buildMode = BuildMode.rocketCannon;
                 }
-                if (atomicCannonBtn.SetSelected(e.X, e.Y))
+                if (atomicCannonBtn.Contains(e.X, e.Y))
                 {
                     UnselectButtons();
                     atomicCannonBtn.Select();
                     AddMessage("Atomic cannon selected", Color.Wheat);
                     buildMode = BuildMode.atomicCannon;
                 }
-                if (extractorBtn.SetSelected(e.X, e.Y))
+                if (extractorBtn.Contains(e.X, e.Y))
                 {
                     UnselectButtons();
                     extractorBtn.Select();
                     AddMessage("Extractor selected", Color.Wheat);
                     buildMode = BuildMode.extractor;
                 }
-                if (cancelBtn.SetSelected(e.X, e.Y))
+                if (cancelBtn.Contains(e.X, e.Y))
                 {
                     UnselectButtons();
                     AddMessage("Selection canceled", Color.Wheat);
                     buildMode = BuildMode.none;
                 }
-                if (repairBtn.SetSelected(e.X, e.Y))
+                if (repairBtn.Contains(e.X, e.Y))
                 {
                     UnselectButtons();
                     repairBtn.Select();
